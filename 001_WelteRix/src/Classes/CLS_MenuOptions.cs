@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using WelteRix.Forms.ERP;
-using LORVAVEX.MINETRA.CoreFoundation.eBook.BusinessLayer;
 using LORVAVEX.MINETRA.CoreFoundation.CHK_NET.EntityObjects;
 using LORVAVEX.MINETRA.CoreFoundation.Chk_Net.BusinessLayer;
 using System.Text.RegularExpressions;
@@ -326,7 +325,7 @@ namespace WelteRix.Classes
                 return;
             }
 
-            xERP130011 Ereport = new xERP130011();
+            xERP140011 Ereport = new xERP140011();
 
             // The first parameter is the report type, "C" for customers or "P" for suppliers, and
             // is passed on without validation.

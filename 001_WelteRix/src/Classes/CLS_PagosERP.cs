@@ -1,7 +1,4 @@
-using WelteRix.Forms.Administrativo.ModFacturas;
 using ClosedXML.Excel;
-using LORVAVEX.MINETRA.CoreFoundation.AppCore.BusinessLayer.ActiveDirectory;
-using LORVAVEX.MINETRA.CoreFoundation.AppCore.EntityObjects.Modules.Administrative;
 using LORVAVEX.MINETRA.CoreFoundation.Chk_Net.BusinessLayer;
 using LORVAVEX.MINETRA.CoreFoundation.CHK_NET.EntityObjects;
 using LORVAVEX.MINETRA.CoreFoundation.eBook.BusinessLayer.DefaultBooks;

@@ -1,34 +1,20 @@
 using DevExpress.Utils;
 using DevExpress.XtraBars;
-using DevExpress.XtraBars.Forms;
 using DevExpress.XtraGrid;
 using DevExpress.XtraGrid.Columns;
 using DevExpress.XtraGrid.Views.Grid;
-using DevExpress.XtraGrid.Views.Grid.ViewInfo;
-using DevExpress.XtraLayout.Utils;
-using LORVAVEX.MINETRA.Core;
-using LORVAVEX.MINETRA.CoreFoundation.Common.EntityObjects.DefaultBooks;
-using LORVAVEX.MINETRA.CoreFoundation.eBook.BusinessLayer;
 using LORVAVEX.MINETRA.CoreFoundation.eBook.BusinessLayer.DefaultBooks;
-using LORVAVEX.MINETRA.CoreFoundation.eBook.BusinessLayer.General;
-using LORVAVEX.MINETRA.CoreFoundation.eBook.BusinessLayer.InternalBooks;
 using LORVAVEX.MINETRA.CoreFoundation.eBook.BusinessLayer.Setup;
-using LORVAVEX.MINETRA.CoreFoundation.eBook.DataLayer.DefaultBooks;
-using LORVAVEX.MINETRA.CoreFoundation.eBook.DataLayer.IntegrationBooks;
 using LORVAVEX.MINETRA.CoreFoundation.eBook.EntityObjects.DefaultBooks;
 using LORVAVEX.MINETRA.CoreFoundation.eBook.EntityObjects.InternalBooks;
-using LORVAVEX.MINETRA.CoreFoundation.eBook.EntityObjects.IntegrationBooks;
 using LORVAVEX.MINETRA.CoreFoundation.Estuder.BusinessLayer;
-using LORVAVEX.MINETRA.CoreFoundation.Estuder.DataLayer;
 using LORVAVEX.MINETRA.CoreFoundation.Estuder.EntityObjects;
-using LORVAVEX.MINETRA.CoreFoundation.Estuder.Logic;
 using LORVAVEX.MINETRA.Common;
 using LORVAVEX.MINETRA.WinForms;
 using LORVAVEX.MINETRA.WinForms.DevExpress;
 using LORVAVEX.PROCNASA.BackgroundTask;
 using LORVAVEX.PROCNASA.BusinessLayer;
 using LORVAVEX.PROCNASA.Controls;
-using SpreadsheetGear.Windows.Forms;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -42,8 +28,6 @@ using System.Text;
 using System.Windows.Forms;
 using WelteRix.Forms.ERP;
 using System.Linq;
-using DevExpress.XtraGrid.Drawing;
-using DevExpress.XtraGrid.Views.Base.ViewInfo;
 
 namespace WelteRix.Forms.ERP
 {
@@ -254,6 +238,16 @@ namespace WelteRix.Forms.ERP
             get;
             set;
         }
+
+        /// <summary>
+        /// Tipo de reporte: C = Clientes, P = Proveedores
+        /// </summary>
+        public string Tipo { get; set; }
+
+        /// <summary>
+        /// Concilia los pagos antes de mostrar el reporte
+        /// </summary>
+        public bool AutoConciliacion { get; set; }
 
         private string fileNameConfig = string.Empty;
         private DevExpress.Utils.OptionsLayoutGrid options;
