@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Data;
-using System.Data.SqlClient;
+using MySqlConnector;
 using System.Linq;
 using System.Reflection;
 using LORVAVEX.MINETRA.CoreFoundation.eBOOK.BusinessLayer;
@@ -30,7 +30,8 @@ namespace LORVAVEX.MINETRA.Satelites.WelteRix.Core.DataLayer.ERP
 
         public CLS_PagoConciliado_DAL()
         {
-
+            HeaderTableName = "PagosConciliadosEnc";
+            DetailTableName = "PagosConciliadosDet";
         }
 
         #endregion
@@ -775,21 +776,18 @@ namespace LORVAVEX.MINETRA.Satelites.WelteRix.Core.DataLayer.ERP
         {
             try
             {
-                using (var connection = new SqlConnection(ConnectionString))
+                using (var connection = new MySqlConnection(ConnectionString))
                 {
                     connection.Open();
                     using (var transaction = connection.BeginTransaction())
                     {
-                        using (var bulk = new SqlBulkCopy(connection, SqlBulkCopyOptions.Default, transaction))
+                        var bulk = new MySqlBulkCopy(connection, transaction);
                         {
                             bulk.DestinationTableName = BookName;
-                            // A BatchSize of 0 means the whole table goes in one batch, which is
-                            // also what an empty table produces here.
-                            bulk.BatchSize = dt.Rows.Count;
                             bulk.BulkCopyTimeout = 9999;
                             foreach (DataColumn column in schema.Columns)
                             {
-                                bulk.ColumnMappings.Add(column.ColumnName, column.ColumnName);
+                                bulk.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(column.Ordinal, column.ColumnName));
                                 if (!dt.Columns.Contains(column.ColumnName))
                                     dt.Columns.Add(column.ColumnName, column.DataType);
                             }
@@ -803,7 +801,6 @@ namespace LORVAVEX.MINETRA.Satelites.WelteRix.Core.DataLayer.ERP
                                 transaction.Rollback();
                                 throw new Exception(string.Format("{0}{1}", "InsertBulk: ", ex.Message));
                             }
-                            bulk.Close();
                         }
                     }
                     connection.Close();

@@ -1,5 +1,5 @@
-// Stand-in for DevExpress.Utils (WinForms): the cell appearance the grid's RowCellStyle event fills in,
-// and the layout options type that forms only declare.
+// Stand-in for DevExpress.Utils and XtraSplashScreen (WinForms): the cell appearance the grid's RowCellStyle
+// event fills in, and the layout options and splash manager types that forms only declare.
 using System.Drawing;
 
 namespace DevExpress.Utils

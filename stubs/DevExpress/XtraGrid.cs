@@ -24,7 +24,7 @@ namespace DevExpress.XtraGrid
 {
     public class GridControl : Control
     {
-        internal readonly DataGridView Grid = new DataGridView { Dock = DockStyle.Fill, AutoGenerateColumns = false, AllowUserToAddRows = false, AllowUserToDeleteRows = false, BindingContext = new BindingContext() };
+        internal readonly DataGridView Grid = new DataGridView { Dock = DockStyle.Fill, AutoGenerateColumns = false, AllowUserToAddRows = false, AllowUserToDeleteRows = false, ReadOnly = true, BindingContext = new BindingContext() };
         private object dataSource;
         private GridView mainView;
 
@@ -32,12 +32,7 @@ namespace DevExpress.XtraGrid
         {
             Controls.Add(Grid);
             Grid.CellFormatting += Grid_CellFormatting;
-            Grid.CurrentCellDirtyStateChanged += (s, e) =>
-            {
-                if (!Grid.IsCurrentCellDirty) return;
-                Grid.CommitEdit(DataGridViewDataErrorContexts.Commit);
-                Grid.BindingContext[Grid.DataSource].EndCurrentEdit();
-            };
+            Grid.CellContentClick += Grid_CellContentClick;
         }
 
         public object DataSource
@@ -67,14 +62,11 @@ namespace DevExpress.XtraGrid
         {
             Grid.DataSource = null;
             Grid.Columns.Clear();
-            bool editable = mainView == null || mainView.OptionsBehavior.Editable;
             foreach (GridColumn c in ColumnasVisibles())
             {
-                bool check = c.ColumnEdit is RepositoryItemCheckEdit;
-                DataGridViewColumn col = check ? new DataGridViewCheckBoxColumn() : (DataGridViewColumn)new DataGridViewTextBoxColumn();
+                DataGridViewColumn col = c.ColumnEdit is RepositoryItemCheckEdit ? new DataGridViewCheckBoxColumn() : (DataGridViewColumn)new DataGridViewTextBoxColumn();
                 col.DataPropertyName = c.FieldName;
                 col.HeaderText = c.Titulo;
-                col.ReadOnly = !(check && editable);
                 col.Tag = c;
                 Grid.Columns.Add(col);
             }
@@ -88,6 +80,15 @@ namespace DevExpress.XtraGrid
             mainView.OnRowCellStyle(new RowCellStyleEventArgs(e.RowIndex, (GridColumn)Grid.Columns[e.ColumnIndex].Tag, e.Value, apariencia));
             if (!apariencia.BackColor.IsEmpty) e.CellStyle.BackColor = apariencia.BackColor;
             if (!apariencia.ForeColor.IsEmpty) e.CellStyle.ForeColor = apariencia.ForeColor;
+        }
+
+        /// <summary>A click on a check box (view Editable) flips the bound DataRow's value.</summary>
+        private void Grid_CellContentClick(object sender, DataGridViewCellEventArgs e)
+        {
+            if (e.RowIndex < 0 || !(mainView?.OptionsBehavior.Editable ?? true)) return;
+            var c = (GridColumn)Grid.Columns[e.ColumnIndex].Tag;
+            if (c.ColumnEdit is RepositoryItemCheckEdit && Grid.Rows[e.RowIndex].DataBoundItem is DataRowView v)
+                v.Row[c.FieldName] = !(v.Row[c.FieldName] is bool b && b);
         }
         #endregion Vista
 
@@ -221,7 +222,7 @@ namespace DevExpress.XtraGrid.Views.Grid
     public class GridOptionsBehavior
     {
         public bool AutoPopulateColumns { get; set; }
-        /// <summary>Lets the user tick check-box columns; read when the grid binds.</summary>
+        /// <summary>Lets the user tick check-box columns (the only editing the grid offers).</summary>
         public bool Editable { get; set; } = true;
     }
 

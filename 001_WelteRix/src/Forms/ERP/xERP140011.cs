@@ -267,6 +267,124 @@ namespace WelteRix.Forms.ERP
 
         #region Metodos
 
+        #region Eventos
+        /// <summary>
+        /// Consulta los pagos conciliados (conciliando antes si AutoConciliacion) y llena las dos rejillas y los totales.
+        /// </summary>
+        private void SearchbarButtonItem_ItemClick(object sender, ItemClickEventArgs e)
+        {
+            LoadingSplash = LoadingSplash ?? new CTRL_LoadingSplash();
+            try
+            {
+                LoadingSplash.ShowSplash(this, "Por favor espere...", "Consultando pagos conciliados");
+                if (AutoConciliacion)
+                {
+                    CallBack = new CLS_BackgroundCallBack();
+                    CallBack.Response += r => { if (r.StepCustom == "SHOWSPLASH") LoadingSplash.SetDescription(r.MssgGral, r.MssgDet); };
+                    new LORVAVEX.MINETRA.Satelites.WelteRix.Core.DataLayer.ERP.CLS_PagoConciliado_DAL() { CallBack = CallBack }.ConciliarPagosByMonths(FInicio, FFin, Tipo, "");
+                }
+                dsGeneral = new LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.ERP.CLS_PagoConciliado_BAL().GetConciliacionPagos(FInicio, FFin, Tipo, "", "", "NO");
+
+                DataTable pagos = dsGeneral.Tables[0];
+                pagos.Columns.Add("No", typeof(int)).SetOrdinal(0);
+                for (int i = 1; i <= 6; i++)
+                    pagos.Columns.Add("Plantilla" + i, typeof(bool));
+                pagos.Columns.Add("CorreoEnviado", typeof(bool));
+                pagos.Columns.Add("msg", typeof(string));
+                int no = 0;
+                foreach (DataRow dr in pagos.Rows)
+                {
+                    dr["No"] = ++no;
+                    for (int i = 1; i <= 6; i++)
+                        dr["Plantilla" + i] = dr["Plantillas"].ToString().Contains(i.ToString());
+                }
+                sumExisteSAT = pagos.AsEnumerable().Count(r => Convert.ToBoolean(r["ExisteSAT"]));
+                sumExisteEmpresa = pagos.AsEnumerable().Count(r => Convert.ToBoolean(r["ExisteEmpresa"]));
+                sumDatosCorrectos = pagos.AsEnumerable().Count(r => Convert.ToBoolean(r["DatosCorrectos"]));
+                sumEstatus = pagos.AsEnumerable().Count(r => Convert.ToBoolean(r["EstatusPagoSAT"]));
+
+                ReportegridControl.DataSource = pagos;
+                ALLgridControl.DataSource = dsGeneral.Tables[1];
+
+                Controls.OfType<ResultControl>().ToList().ForEach(c => Controls.Remove(c));
+                Controls.Add(new ResultControl(pagos.Rows.Count, sumExisteSAT, sumExisteEmpresa));
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+            }
+            finally
+            {
+                LoadingSplash.CloseSplash();
+            }
+        }
+
+        /// <summary>
+        /// Exporta la rejilla de pagos al archivo elegido (.xls, .xlsx o .pdf).
+        /// </summary>
+        private void ExportarbarButtonItem_ItemClick(object sender, ItemClickEventArgs e)
+        {
+            try
+            {
+                using (SaveFileDialog dialogo = new SaveFileDialog() { Filter = "Excel 97-2003 (*.xls)|*.xls|Excel (*.xlsx)|*.xlsx|PDF (*.pdf)|*.pdf", FileName = "ReportePagosConciliados" })
+                {
+                    if (dialogo.ShowDialog(this) == DialogResult.OK)
+                        ExportToExceltoPdf(dialogo.FileName, ReportegridView, ReportegridControl, true);
+                }
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+            }
+        }
+
+        /// <summary>
+        /// Envía el correo a cada proveedor marcado en Notificar; el resultado queda en CorreoEnviado y msg de cada fila.
+        /// </summary>
+        private void NotificarbarButtonItem_ItemClick(object sender, ItemClickEventArgs e)
+        {
+            StringBuilder errores = new StringBuilder();
+            foreach (DataRow row in ((DataTable)ReportegridControl.DataSource).Select("Notificar = true"))
+            {
+                try
+                {
+                    EnviarCorreo(row);
+                }
+                catch (Exception ex)
+                {
+                    errores.AppendLine(ex.Message);
+                }
+            }
+            if (errores.Length > 0)
+                MessageBox.Show(errores.ToString(), "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+        }
+
+        /// <summary>
+        /// Colorea los estatus (verde/rojo) y marca las celdas nombradas en TipoError.
+        /// </summary>
+        private void gridView_RowCellStyle(object sender, RowCellStyleEventArgs e)
+        {
+            DataRow row = ((GridView)sender).GetDataRow(e.RowHandle);
+            if (row == null)
+                return;
+            switch (e.Column.FieldName)
+            {
+                case "ExisteSAT":
+                case "DatosCorrectos":
+                case "ExisteEmpresa":
+                    ValidarStatusColores(e, Convert.ToBoolean(e.CellValue) ? Color.Green : Color.Red);
+                    break;
+                // EstatusPagoSAT verdadero = pago cancelado en el SAT.
+                case "EstatusPagoSAT":
+                    ValidarStatusColores(e, Convert.ToBoolean(e.CellValue) ? Color.Red : Color.Green);
+                    break;
+            }
+            // TipoError junta pares "Campo,CampoSAT" sin separador entre pares.
+            if (row.Table.Columns.Contains("TipoError") && System.Text.RegularExpressions.Regex.Split(row["TipoError"].ToString(), "(?<=SAT),?|,").Contains(e.Column.FieldName))
+                MarcarErrores(e, Color.Yellow);
+        }
+        #endregion Eventos
+
 
         #region CorreoElectronico
         /// <summary>
