@@ -40,12 +40,7 @@ namespace WelteRix.Tests
                 if (i != 2)
                     db.Execute($"INSERT INTO Proveedores (Rfc, RazonSocial, Correo) VALUES ('{rfc[i]}', 'Proveedor {i + 1}', 'prov{i + 1}@prov.test')");
                 if (i < 2)
-                    db.Execute($@"INSERT INTO SAT_Comprobantes (UUID, TipoComprobante, RFCEmisor, NombreEmisor, RFCReceptor, FechaEmision, FechaTimbrado, Moneda, Total, MetodoPago, EnArchivoEmpresa)
-                        VALUES ('REP-{i + 1}', 'P', '{rfc[i]}', 'Proveedor {i + 1}', 'EMP010101AAA', '{fecha[i]}', '{fecha[i]}', 'XXX', 0, NULL, 1),
-                               ('FACT-{i + 1}', 'I', '{rfc[i]}', 'Proveedor {i + 1}', 'EMP010101AAA', '2024-02-10', '2024-02-10', 'MXN', {monto[i]}, 'PPD', 1);
-                        INSERT INTO SAT_PagosDoctoRelacionado (UUIDPago, FechaPago, FormaPago, MonedaP, TipoCambioP, Monto, UUIDFactura, SerieFactura, FolioFactura, MonedaDR,
-                        TipoCambioDR, NumParcialidad, ImpSaldoAnt, ImpPagado, ImpSaldoInsoluto)
-                        VALUES ('REP-{i + 1}', '{fecha[i]}', '03', 'MXN', 1, {monto[i] - 100 * i}, 'FACT-{i + 1}', 'A', 'F{i + 1}', 'MXN', 1, 1, {monto[i]}, {monto[i] - 100 * i}, {100 * i})");
+                    TestData.ComplementoSAT(db, rfc[i], $"Proveedor {i + 1}", $"REP-{i + 1}", fecha[i], $"FACT-{i + 1}", "2024-02-10", "A", $"F{i + 1}", monto[i], monto[i] - 100 * i);
             }
             Campo<BarButtonItem>("SearchbarButtonItem").PerformClick();
         }

@@ -24,7 +24,6 @@ namespace WelteRix.Tests
         {
             using (var db = new TestDb(bookStructure: false))
             {
-                db.WriteProjectsSys(1);
                 CONFIG.SystemConnectionString = null;
                 var pagos = new CLS_PagosERP();
 
@@ -43,7 +42,6 @@ namespace WelteRix.Tests
         {
             using (var db = new TestDb(bookStructure: false))
             {
-                db.WriteProjectsSys(1);
                 var xml = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ParametrosAuditaNET.xml");
                 File.Delete(xml);
                 string tables = $"SELECT COUNT(*) FROM information_schema.tables WHERE table_schema = '{db.Name}'";
@@ -66,7 +64,6 @@ namespace WelteRix.Tests
         {
             using (var db = new TestDb(bookStructure: false))
             {
-                db.WriteProjectsSys(1);
                 string messages = RunChkAuto();
                 Assert.DoesNotContain("[ERROR]", messages);
                 Assert.EndsWith("[PROGRESS]99", messages);

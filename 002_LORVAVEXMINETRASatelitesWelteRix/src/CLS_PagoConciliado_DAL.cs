@@ -350,10 +350,7 @@ namespace LORVAVEX.MINETRA.Satelites.WelteRix.Core.DataLayer.ERP
                                     var fecha_aux_consulta = Convert.ToDateTime(row["FechaPago"].ToString());
                                     monto_import_1 = monto_erp;
                                     monto_import_2 = monto_sat;
-                                    // This writes the paid-amount difference into
-                                    // DiferenciaFactura, overwriting the invoice-amount difference
-                                    // computed above for this row.
-                                    row["DiferenciaFactura"] = Math.Abs(monto_import_1 - monto_import_2);
+                                    row["DiferenciaPago"] = Math.Abs(monto_import_1 - monto_import_2);
                                     // Paid amounts are compared without exchange-rate conversion.
                                     // A difference up to dif_cant is accepted; for example, with a
                                     // tolerance of 0.50, 100.00 vs 100.40 passes and also clears

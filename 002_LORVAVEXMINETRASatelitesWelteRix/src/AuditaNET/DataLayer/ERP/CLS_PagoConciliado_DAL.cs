@@ -37,7 +37,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer.ERP
             + "d.UUIDFacturaSAT, h.FechaFacturacionSAT, h.FechaTimbradoSAT, d.MonedaDRSAT, d.ImportePagadoSAT, d.ImporteFacturaSAT, d.MetodoPagoSAT, d.Errores, d.TipoCambioDRSAT, "
             + "d.DiferenciaFactura, d.DiferenciaPago, d.ExisteSAT, d.DatosCorrectos, d.ExisteEmpresa, d.Obligatorio AS FacturaObligatoria, d.EstatusFacturaSAT, "
             + "d.EstatusFacturaERPEnSAT, d.SustitucionFactura, h.Notificar, h.ExisteSAT AS ExistePagoSAT, h.TipoCambioSAT, d.CambioEstatus, h.ExisteEmpresa AS ExisteEmpresaPago, "
-            + "h.DatosCorrectos AS DatosCorrectosPago, d.NUM_DOC, d.TipoCambioDR, h.MontoPagoSAT, d.Mensajes, d.EstatusPagoSAT "
+            + "h.DatosCorrectos AS DatosCorrectosPago, d.NUM_DOC, d.TipoCambioDR, h.MontoPagoSAT, d.Mensajes, d.EstatusPagoSAT, d.TipoError "
             + "FROM PagosConciliadosDet d JOIN PagosConciliadosEnc h ON h.NUM_DOC = d.NUM_DOC WHERE {0} ORDER BY d.NUM_DOC, d.CVE_ENC";
 
         public CLS_BackgroundCallBack CallBack { get; set; } = new CLS_BackgroundCallBack();
