@@ -51,9 +51,9 @@ namespace WelteRix.Forms.ERP
             // 
             // layoutPanel
             // 
-            this.layoutPanel.Dock = DockStyle.Fill;
+            this.layoutPanel.Dock = DockStyle.Top;
             this.layoutPanel.ColumnCount = 3;
-            this.layoutPanel.AutoScroll = true;
+            this.layoutPanel.AutoSize = true;
             this.layoutPanel.Padding = new Padding(12);
             AgregarFila("Carpeta de archivos TXT", this.TxtPathtextBox, null);
             AgregarFila("Carpeta de errores", this.ErroresPathtextBox, null);
