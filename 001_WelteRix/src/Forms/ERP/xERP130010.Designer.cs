@@ -43,6 +43,9 @@ namespace WelteRix.Forms.ERP
             this.PagosgridControl.Dock = System.Windows.Forms.DockStyle.Fill;
             this.PagosgridControl.MainView = this.PagosgridView;
             this.PagosgridView.OptionsBehavior.Editable = false;
+            foreach (var campo in new[] { "NoDocumentoPago:Documento Pago", "RFCProveedor:RFC", "RazonSocialProveedor:Razón Social", "FechaPago:Fecha Pago",
+                "MontoPago:Monto Pago", "UUIDFactura:UUID Factura", "ImportePagado:Importe Pagado", "HasError:Error", "Observaciones:Observaciones" })
+                this.PagosgridView.Columns.Add(new DevExpress.XtraGrid.Columns.GridColumn() { FieldName = campo.Split(':')[0], Caption = campo.Split(':')[1] });
             // 
             // xERP130010
             // 
