@@ -48,11 +48,11 @@ namespace DevExpress.XtraGrid
         }
 
         #region Vista
-        /// <summary>The view's visible columns ordered by VisibleIndex (unset ones last), or every DataTable column.</summary>
+        /// <summary>The view's visible columns in order, or every DataTable column.</summary>
         internal List<GridColumn> ColumnasVisibles()
         {
             if (mainView != null && mainView.Columns.Count > 0)
-                return mainView.Columns.Where(c => c.Visible).OrderBy(c => c.VisibleIndex < 0 ? int.MaxValue : c.VisibleIndex).ToList();
+                return mainView.Columns.Where(c => c.Visible).ToList();
             return dataSource is DataTable dt
                 ? dt.Columns.Cast<DataColumn>().Select(d => new GridColumn { FieldName = d.ColumnName, ColumnEdit = d.DataType == typeof(bool) ? new RepositoryItemCheckEdit() : null }).ToList()
                 : new List<GridColumn>();
@@ -164,7 +164,6 @@ namespace DevExpress.XtraGrid.Columns
     {
         private string fieldName, caption;
         private bool visible = true;
-        private int visibleIndex = -1;
         private RepositoryItem columnEdit;
         internal GridView View;
 
@@ -172,7 +171,6 @@ namespace DevExpress.XtraGrid.Columns
         public string FieldName { get { return fieldName; } set { fieldName = value; View?.Cambio(); } }
         public string Caption { get { return caption; } set { caption = value; View?.Cambio(); } }
         public bool Visible { get { return visible; } set { visible = value; View?.Cambio(); } }
-        public int VisibleIndex { get { return visibleIndex; } set { visibleIndex = value; View?.Cambio(); } }
         public RepositoryItem ColumnEdit { get { return columnEdit; } set { columnEdit = value; View?.Cambio(); } }
         internal string Titulo => string.IsNullOrEmpty(caption) ? fieldName : caption;
     }
@@ -246,7 +244,6 @@ namespace DevExpress.XtraGrid.Views.Grid
             rowHandle >= 0 && rowHandle < RowCount ? (GridControl.Grid.Rows[rowHandle].DataBoundItem as DataRowView)?.Row : null;
 
         public void BestFitColumns() => GridControl?.Grid.AutoResizeColumns(DataGridViewAutoSizeColumnsMode.AllCells);
-        public void RefreshData() => GridControl?.Grid.Refresh();
 
         internal void Cambio() => GridControl?.Bind();
         internal void OnRowCellStyle(RowCellStyleEventArgs e) => RowCellStyle?.Invoke(this, e);
