@@ -23,21 +23,25 @@ namespace WelteRix.Tests
                     + "('F-1', 'I', 'PRO010101AAA', 'EMP010101AAA', '2024-03-01', '2024-03-01', 'MXN', 1160, 'PPD', 1), ('P-1', 'P', 'PRO010101AAA', 'EMP010101AAA', '2024-03-20', '2024-03-20', 'XXX', 0, NULL, 1)");
                 db.Execute("INSERT INTO SAT_PagosDoctoRelacionado (UUIDPago, FechaPago, FormaPago, MonedaP, TipoCambioP, Monto, UUIDFactura, SerieFactura, FolioFactura, MonedaDR, TipoCambioDR, NumParcialidad, ImpSaldoAnt, ImpPagado, ImpSaldoInsoluto) "
                     + "VALUES ('P-1', '2024-03-15', '03', 'MXN', 1, 1160, 'F-1', 'A', '100', 'MXN', 1, 1, 1160, 1160, 0)");
-                File.WriteAllLines(Path.Combine(dir, "txt", "pagos.txt"), new[] { Linea("EMP010101AAA", "DOC1", "F-1", "100"), Linea("EMP010101AAA", "DOC2", "F-2", "101") });
+                File.WriteAllLines(Path.Combine(dir, "txt", "pagos.txt"), new[] { Linea("EMP010101AAA", "DOC1", "F-1", "100"), Linea("EMP010101AAA", "DOC2", "F-2", "101"), Linea("EMP010101AAA", "DOC4", "F-4", "103").Replace("|P|P|", "|C|P|") });
                 File.WriteAllLines(Path.Combine(dir, "txt", "errores.txt"), new[] { Linea("EMP010101AAA", "DOC3", "F-3", "102").Replace("|MXN|1|1160|", "||1|1160|") });
 
                 var run = TestDb.RunProgram(dir, 180000, "ANFE", "0", "1", "1", "1", "AUTOSTART", "[ProjectId=]1");
 
                 Assert.Equal(0, run.ExitCode);
-                Assert.Equal(2L, Convert.ToInt64(db.Scalar("SELECT COUNT(*) FROM PagosERP")));
+                Assert.Equal(3L, Convert.ToInt64(db.Scalar("SELECT COUNT(*) FROM PagosERP")));
                 Assert.Equal("DOC1", db.Scalar("SELECT GROUP_CONCAT(NoDocumentoPago) FROM PagosConciliadosEnc WHERE ExisteSAT = 1 AND ExisteEmpresa = 1"));
-                Assert.Equal(2L, Convert.ToInt64(db.Scalar("SELECT COUNT(*) FROM PagosConciliadosEnc")));
+                Assert.Equal(3L, Convert.ToInt64(db.Scalar("SELECT COUNT(*) FROM PagosConciliadosEnc")));
                 string noEmitidos = File.ReadAllText(Path.Combine(dir, "ok", "EMP010101AAA.txt"));
                 Assert.Contains("DOC2", noEmitidos);
                 Assert.DoesNotContain("DOC1", noEmitidos);
-                Assert.Contains("DOC1", File.ReadAllText(Path.Combine(dir, "ok", "ResumenGlobal.csv")));
-                Assert.Contains("F-2", File.ReadAllText(Path.Combine(dir, "ok", "DetalladoGlobal.csv")));
-                Assert.Contains("Total de Pagos: 2, Encontrados SAT: 1, Encontrados Guardata: 1", File.ReadAllText(Directory.GetFiles(Path.Combine(dir, "ok"), "Bitacora_*.txt")[0]));
+                string resumen = File.ReadAllText(Path.Combine(dir, "ok", "ResumenGlobal.csv"));
+                Assert.Contains("DOC1", resumen);
+                Assert.Contains("DOC4", resumen);
+                string detallado = File.ReadAllText(Path.Combine(dir, "ok", "DetalladoGlobal.csv"));
+                Assert.Contains("F-2", detallado);
+                Assert.Contains("F-4", detallado);
+                Assert.Contains("Total de Pagos: 3, Encontrados SAT: 1, Encontrados Guardata: 1", File.ReadAllText(Directory.GetFiles(Path.Combine(dir, "ok"), "Bitacora_*.txt")[0]));
                 Assert.True(File.Exists(Path.Combine(dir, "ok", Hoy, "pagos.txt")));
                 Assert.True(File.Exists(Path.Combine(dir, "err", Hoy, "errores.txt")));
                 Assert.Empty(Directory.GetFiles(Path.Combine(dir, "txt")));

@@ -172,10 +172,10 @@ namespace WelteRix.Forms.ERP
                     var sinComplemento = dtResultado.AsEnumerable().Where(r => !r.Field<bool>("ExisteSAT")).Select(r => r["NoDocumentoPago"].ToString()).ToList();
                     foreach (DataRow dr in validos.Where(r => r["OrigenComprobante"].ToString() == tipo && sinComplemento.Contains(r["NoDocumentoPago"].ToString())))
                         dtNoEmitidos.ImportRow(dr);
-
-                    if (SaveResult)
-                        PagosERP.CreateFileCsv(tipo);
                 }
+
+                if (SaveResult)
+                    PagosERP.CreateFileCsv("");
 
                 if (SavePaymentsNotIssued)
                     PagosERP.CreateTXTPagosERPNoEmitidos(dtNoEmitidos);
