@@ -60,7 +60,7 @@ namespace WelteRix.Tests
         }
 
         [Fact]
-        public void CargarTxt_ValidaFilasYMueveCadaArchivoSegunSuUltimaFila()
+        public void CargarTxt_ValidaFilasYMueveCadaArchivoSegunSusFilas()
         {
             var pagos = Cargar(Txt, false);
             var filas = pagos.dtLayoutPagos.Select("NombreArchivoOrigen = 'pagos.txt'");
@@ -71,8 +71,8 @@ namespace WelteRix.Tests
             Assert.Equal(new object[] { 1000.0, "PPD", "nota D1" }, new[] { "MontoPago", "MetodoPago", "Comentarios" }.Select(c => filas[3][c]));
 
             pagos.MoverArchivos();
-            // Rejected rows in it, but its last row is a good one of the company.
-            Assert.True(File.Exists(Path.Combine(Ok, Hoy, "pagos.txt")));
+            // Rejected rows of the company in it: to the error folder, though its last row is a good one.
+            Assert.True(File.Exists(Path.Combine(Err, Hoy, "pagos.txt")));
             Assert.True(File.Exists(Path.Combine(Err, Hoy, "errores.txt")));
             // Its last row belongs to another company: it is not queued, even with a rejected row of the company.
             Assert.Equal(new[] { "extranjero.txt" }, Directory.GetFiles(Txt).Select(Path.GetFileName));
@@ -98,13 +98,31 @@ namespace WelteRix.Tests
             using (var fs = File.Create(xls))
                 hssf.Write(fs);
 
-            var pagos = Cargar(string.Join("|", Path.Combine(Txt, "pagos.txt"), xlsx, xls), true);
+            string mayusculas = Path.Combine(dir, "PAGOS.TXT");
+            File.Copy(Path.Combine(Txt, "pagos.txt"), mayusculas);
+
+            var pagos = Cargar(string.Join("|", Path.Combine(Txt, "pagos.txt"), xlsx, xls, mayusculas), true);
 
             var archivos = pagos.dtLayoutPagos.AsEnumerable().GroupBy(r => r["NombreArchivoOrigen"].ToString())
                 .ToDictionary(g => g.Key, g => g.Select(r => string.Join("|", r.ItemArray.Where((v, i) => i != r.Table.Columns["NombreArchivoOrigen"].Ordinal))).ToList());
             Assert.Equal(Filas.Length, archivos["pagos.txt"].Count);
             Assert.Equal(archivos["pagos.txt"], archivos["pagos.xlsx"]);
             Assert.Equal(archivos["pagos.txt"], archivos["pagos.xls"]);
+            Assert.Equal(archivos["pagos.txt"], archivos["PAGOS.TXT"]);
+        }
+
+        [Fact]
+        public void CargarArchivosMultiempresa_CargaLaListaUnaSolaVez()
+        {
+            var empresas = new DataTable();
+            empresas.Columns.Add("Proyecto");
+            empresas.Columns.Add("RFC");
+            empresas.Rows.Add("1", TestData.Empresa);
+            empresas.Rows.Add("1", "SUC020202BBB");
+
+            var pagos = Cargar(Path.Combine(Txt, "pagos.txt"), true, empresas);
+
+            Assert.Equal(Filas.Length, pagos.dtLayoutPagos.Rows.Count);
         }
 
         [Fact]
@@ -115,9 +133,11 @@ namespace WelteRix.Tests
                 Encabezados().Select(r => $"{r["NoDocumentoPago"]}:{r["Mensajes"]}:{r["Plantillas"]}"));
             Assert.Equal(Enumerable.Range(1, 5), Encabezados().Select(r => Convert.ToInt32(r["NUM_DOC"])));
 
-            // The same months again: deleted and saved anew with the next folios.
+            // The same months again, D4 now without invoice date: deleted and saved anew with the next folios.
+            db.Execute("UPDATE PagosERP SET FechaFacturacion = NULL WHERE NoDocumentoPago = 'D4'");
             new PagoConciliadoDAL().ConciliarPagosByMonths("", "", "P", "");
             Assert.Equal(Enumerable.Range(6, 5), Encabezados().Select(r => Convert.ToInt32(r["NUM_DOC"])));
+            Assert.Equal("No se encontro Complemento de Pago", Encabezados().Single(r => r["NoDocumentoPago"].ToString() == "D4")["Mensajes"]);
             Assert.Equal(5L, Convert.ToInt64(db.Scalar("SELECT COUNT(*) FROM PagosConciliadosDet")));
         }
 
@@ -172,10 +192,15 @@ namespace WelteRix.Tests
                         celda(r, c, filas[r][c], r > 0 && Numericos.Contains(c) && double.TryParse(filas[r][c], NumberStyles.Float, CultureInfo.InvariantCulture, out var n) ? n : (double?)null);
         }
 
-        CLS_PagosERP Cargar(string ruta, bool archivos)
+        CLS_PagosERP Cargar(string ruta, bool archivos, DataTable empresas = null)
         {
             var errores = new List<string>();
             var pagos = new CLS_PagosERP { CompanyInfo = new CLS_CompaniaBAL().GetCompaniaInfo(), ConfigInfo = new CLS_ConfigERP_BAL().GetEntityObjectTopOne(), CallBack = new CLS_BackgroundCallBack() };
+            if (empresas != null)
+            {
+                pagos.dtEmpresas = empresas;
+                pagos.EsMultiempresa = true;
+            }
             pagos.CallBack.Response += r => { if (r.StepCustom == "ERROR") errores.Add(r.MssgError); };
             pagos.LoadFiles(ruta, archivos);
             Assert.Empty(errores);

@@ -114,7 +114,9 @@ namespace WelteRix.Tests
             using (var db = new TestDb())
             {
                 var rfc = db.Scalar("SELECT Rfc FROM Compania").ToString();
+                // The first row's version is unknown: it is skipped and the rest still shown.
                 db.Execute($@"INSERT INTO PagosERP (Version, RFCEmisor, OrigenComprobante, TipoComprobante, NoDocumentoPago, SeriePago, FolioPago, UUIDPago, ClaveProveedor, RFCProveedor, RazonSocialProveedor, FechaPago, FormaPago, Moneda, TipoCambio, MontoPago, FechaRegistro, SerieFactura, FolioFactura, UUIDFactura, FechaFacturacion, MonedaDR, TipoCambioDR, Parcialidad, ImporteFactura, ImportePagado, SaldoFactura, Departamento, ReferenciaERP, MetodoPago, Comentarios) VALUES
+                    ('3.3', '{rfc}', 'P', 'P', 'DOC-0', 'A', '0', '', 'PRV1', 'PRO010101AAA', 'Proveedor Uno', '2026-11-09', '03', 'MXN', 1, 10, '2026-11-09', 'F', '9', '00000000-0000-0000-0000-000000000000', '2026-10-01', 'MXN', 1, '1', 10, 10, 0, 'Compras', 'R0', 'PPD', ''),
                     ('1.0', '{rfc}', 'P', 'P', 'DOC-1', 'A', '1', '', 'PRV1', 'PRO010101AAA', 'Proveedor Uno', '2026-11-10', '03', 'MXN', 1, 100, '2026-11-10', 'F', '10', '11111111-1111-1111-1111-111111111111', '2026-10-01', 'MXN', 1, '1', 100, 100, 0, 'Compras', 'R1', 'PPD', ''),
                     ('1.0', '{rfc}', 'P', 'P', '', 'A', '2', '', 'PRV1', 'PRO010101AAA', 'Proveedor Uno', '2026-11-11', '03', 'MXN', 1, 50, '2026-11-11', 'F', '11', '22222222-2222-2222-2222-222222222222', '2026-10-02', 'MXN', 1, '1', 50, 50, 0, 'Compras', 'R2', 'PPD', ''),
                     ('1.0', '{rfc}', 'C', 'P', 'DOC-3', 'A', '3', '', 'CLI1', 'CLI010101AAA', 'Cliente Uno', '2026-11-12', '03', 'MXN', 1, 70, '2026-11-12', 'F', '12', '33333333-3333-3333-3333-333333333333', '2026-10-03', 'MXN', 1, '1', 70, 70, 0, 'Ventas', 'R3', 'PPD', '')");

@@ -500,8 +500,10 @@ namespace LORVAVEX.MINETRA.Satelites.WelteRix.Core.DataLayer.ERP
                     //Si no existe relacionadó en el SAT
                     else
                     {
-                        // Without a SAT match, FechaFacturacion was not normalised above, so an
-                        // unparseable value throws here and aborts the whole run.
+                        // Without a SAT match, FechaFacturacion is normalised here the same way, so
+                        // an unparseable value becomes 2000-01-01 instead of aborting the run.
+                        if (!DateTime.TryParse(row["FechaFacturacion"].ToString(), out var aux4))
+                            row["FechaFacturacion"] = Convert.ToDateTime("2000-01-01");
                         var fecha_factura = Convert.ToDateTime(row["FechaFacturacion"].ToString());
                         // Only invoices on or after the configured effective date require a
                         // payment complement; older ones get the 999 marker, which sets no
@@ -641,6 +643,8 @@ namespace LORVAVEX.MINETRA.Satelites.WelteRix.Core.DataLayer.ERP
                         foreach (DataRow row in header.GetChildRows(relacion))
                         {
                             CallBack.FireEvent(new CLS_BackgroundResponseInfo { StepCustom = "SHOWSPLASH", MssgGral = $"Importando Pago: {x} de {result.Tables["Encabezado"].Rows.Count}", MssgDet = $"Importando Facturas: {++j}" });
+                            if (Convert.ToString(row["NoDocumentoPago"]) == "Vacio")
+                                row["NoDocumentoPago"] = string.Empty;
                             row["CVE_BLOQ"] = path.Id;
                             row["FHA_ALTA"] = DateTime.Now.ToString("yyyy-MM-dd H:mm:ss");
                             row["USUARIO"] = LORVAVEX.PROCNASA.GLOBAL.gUsuario.Iniciales;

@@ -49,6 +49,7 @@ namespace SpreadsheetGear
     public interface IWorkbook
     {
         DataSet GetDataSet(Data.GetDataFlags flags);
+        void Close();
     }
 
     internal class Workbook : IWorkbook
@@ -56,6 +57,8 @@ namespace SpreadsheetGear
         private readonly DataSet datos;
         internal Workbook(DataSet datos) { this.datos = datos; }
         public DataSet GetDataSet(Data.GetDataFlags flags) => datos.Copy();
+        /// <summary>Releases the sheets read; the data sets already handed out stay.</summary>
+        public void Close() => datos.Clear();
     }
 }
 

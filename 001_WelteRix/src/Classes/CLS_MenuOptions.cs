@@ -362,10 +362,9 @@ namespace WelteRix.Classes
 
                 LORVAVEX.MINETRA.Satelites.WelteRix.Core.BusinessLayer.ChkAuditaNET audit = new LORVAVEX.MINETRA.Satelites.WelteRix.Core.BusinessLayer.ChkAuditaNET();
 
-                // Connect with no timeout waits until the "ConnectionServer" pipe on the local
-                // machine accepts, so an unattended run with no parent process listening never
-                // gets past this line.
-                ClientStream.Connect();
+                // Waits up to 30 seconds for the "ConnectionServer" pipe on the local machine to
+                // accept; with no parent process listening it throws and the process exits.
+                ClientStream.Connect(30000);
                 audit.ProgressPercent += ProgressPercent;
                 audit.ExecuteAssemblyBookStructure();
 

@@ -66,7 +66,7 @@ namespace WelteRix.Classes
         }
 
         /// <summary>
-        /// Queues the file for moving according to the result of its last company row.
+        /// Queues the file for moving according to the result of its company rows.
         /// </summary>
         private void ProcesarArchivos(string FileName)
         {
@@ -76,8 +76,8 @@ namespace WelteRix.Classes
                 // whose last row has a foreign RFC stays where it is.
                 if (resultInfo.IsItCompany)
                 {
-                    // resultInfo.HasError holds the state of the last row that belonged to the
-                    // company, so that row decides the folder for the whole file.
+                    // resultInfo.HasError is true when any company row of the file was rejected, and
+                    // then the whole file goes to the error folder.
                     if (resultInfo.HasError)
                         FilesToMove.Add(FileName, ConfigInfo.ErroresPath);
                     else
@@ -307,12 +307,14 @@ namespace WelteRix.Classes
             try
             {
                 int count = 1;
-                // The extension comparison is case-sensitive. ".TXT" and every other extension go
-                // to the spreadsheet branch.
-                if ( new FileInfo(path).Extension == ".txt")
+                resultInfo.HasError = false;
+                // The extension comparison ignores case, so ".TXT" is read as text too. Every
+                // other extension goes to the spreadsheet branch.
+                if (new FileInfo(path).Extension.Equals(".txt", StringComparison.OrdinalIgnoreCase))
                 {
                     #region Archivo tipo Texto
-                    StreamReader reader = new StreamReader(path);
+                    using (StreamReader reader = new StreamReader(path))
+                    {
                     string line = string.Empty;
 
                     while ((line = reader.ReadLine()) != null)
@@ -350,6 +352,7 @@ namespace WelteRix.Classes
 
                     }
                     reader.Close();
+                    }
                     #endregion
                 }
                 else
@@ -389,7 +392,7 @@ namespace WelteRix.Classes
                     #endregion
                 }
                 // Queues the file for moving once all its rows are read. The decision uses the
-                // state left by the last row.
+                // last row's company and whether any company row was rejected.
                 ProcesarArchivos(path);
             }
             catch (Exception ex)
@@ -789,16 +792,14 @@ namespace WelteRix.Classes
                     dtLayoutPagos.AcceptChanges();
                 }
 
-                // HasError is overwritten by every company row, not accumulated, so a later clean
-                // row clears an earlier error for the file decision.
+                // HasError accumulates over the file's company rows, so one rejected row sends the
+                // whole file to the error folder.
                 if (resultInfo.IsItCompany)
                 {
                     if (Convert.ToBoolean(row[31]))
                     {
                         resultInfo.HasError = true;
                     }
-                    else
-                    { resultInfo.HasError = false; }
                 }
 
             }
@@ -829,11 +830,11 @@ namespace WelteRix.Classes
 
                 foreach (DataRow dr in datos.Rows)
                 {
-                    // A row with an unknown version ends the whole method. The remaining rows,
-                    // ErrorLoad and the REFRESHSOURCE event are all skipped.
+                    // A row with an unknown version is skipped without a row or a number; the
+                    // remaining rows are still read.
                     if (!_validVersion.Any(dr[1].ToString().Contains))
                     {
-                        return;
+                        continue;
                     }
 
                     HasError = false;
@@ -842,6 +843,7 @@ namespace WelteRix.Classes
                     count++;
 
                     row = dtLayoutPagos.NewRow();
+                    row[0] = count;
 
 
 
@@ -1162,12 +1164,10 @@ namespace WelteRix.Classes
                         {
                             resultInfo.HasError = true;
                         }
-                        else
-                        { resultInfo.HasError = false; }
                     }
 
                 }
-                // ErrorLoad reflects HasError from the last company row, combined with any earlier
+                // ErrorLoad is true when any company row was rejected, combined with any earlier
                 // load.
                 resultInfo.ErrorLoad = (resultInfo.HasError || resultInfo.ErrorLoad);
 
@@ -1624,8 +1624,10 @@ namespace WelteRix.Classes
                 //Abrimos el excel
                 workbook = Factory.GetWorkbook(FileName);
 
-                //Retornamos la extracción de SpreadSheetGear.Data
-                return workbook.GetDataSet(SpreadsheetGear.Data.GetDataFlags.NoColumnTypes);
+                //Retornamos la extracción de SpreadSheetGear.Data y cerramos el libro
+                DataSet ds = workbook.GetDataSet(SpreadsheetGear.Data.GetDataFlags.NoColumnTypes);
+                workbook.Close();
+                return ds;
             }
             catch (Exception ex)
             {
@@ -1818,8 +1820,9 @@ namespace WelteRix.Classes
                         }
                         else
                         {
-                            // With IsFile set, the same path list is loaded once per company.
-                            // Count is then the list length, not a sum.
+                            // With IsFile set, the path list is loaded once, under the first company;
+                            // the RFC check accepts every company of dtEmpresas. Count is the list
+                            // length.
                             string[] files = filesPath.Split('|');
                             Count = files.Length;
                             foreach (string file in files)
@@ -1827,6 +1830,7 @@ namespace WelteRix.Classes
                                 FileInfo file_info = new FileInfo(file);
                                 TextToRow(CallBack, file, file_info.Name);
                             }
+                            break;
                         }
                     }
 
