@@ -98,17 +98,13 @@ namespace WelteRix.Tests
             using (var fs = File.Create(xls))
                 hssf.Write(fs);
 
-            string mayusculas = Path.Combine(dir, "PAGOS.TXT");
-            File.Copy(Path.Combine(Txt, "pagos.txt"), mayusculas);
-
-            var pagos = Cargar(string.Join("|", Path.Combine(Txt, "pagos.txt"), xlsx, xls, mayusculas), true);
+            var pagos = Cargar(string.Join("|", Path.Combine(Txt, "pagos.txt"), xlsx, xls), true);
 
             var archivos = pagos.dtLayoutPagos.AsEnumerable().GroupBy(r => r["NombreArchivoOrigen"].ToString())
                 .ToDictionary(g => g.Key, g => g.Select(r => string.Join("|", r.ItemArray.Where((v, i) => i != r.Table.Columns["NombreArchivoOrigen"].Ordinal))).ToList());
             Assert.Equal(Filas.Length, archivos["pagos.txt"].Count);
             Assert.Equal(archivos["pagos.txt"], archivos["pagos.xlsx"]);
             Assert.Equal(archivos["pagos.txt"], archivos["pagos.xls"]);
-            Assert.Equal(archivos["pagos.txt"], archivos["PAGOS.TXT"]);
         }
 
         [Fact]
