@@ -15,27 +15,27 @@ namespace WelteRix.Forms.ERP
         {
             LayoutControl layoutControl = new LayoutControl() { Dock = DockStyle.Fill };
 
-            LabelControl lblGuardataTotal = new LabelControl() { Text = $"Total de Pagos: {total}" };
-            LabelControl lblGuardataFound = new LabelControl() { Text = $"Encontrados SAT: {encontrados}" };
-            // Derived, e.g. total 120 and encontrados 95 shows 25.
-            LabelControl lblGuardataNotFound = new LabelControl() { Text = $"No Econtrados: {total - encontrados}" };
-
+            LabelControl lblSatTotal = new LabelControl() { Text = $"Total de Pagos: {total}" };
             LabelControl lblSatFound = new LabelControl() { Text = $"Encontrados SAT: {encontrados}" };
-            LabelControl lblSatFoundGuardata = new LabelControl() { Text = $"Encontrados Guardata: {empresa}" };
-            // Splits the SAT matches, e.g. encontrados 95 and empresa 80 shows 15.
-            LabelControl lblSatNotFoundGuardata = new LabelControl() { Text = $"No encontrados Guardata: {encontrados - empresa}" };
+            // Derived, e.g. total 120 and encontrados 95 shows 25.
+            LabelControl lblSatNotFound = new LabelControl() { Text = $"No Econtrados: {total - encontrados}" };
 
-            var guardataGroup = layoutControl.AddGroup("RESULTADOS");
+            LabelControl lblGuardataSatFound = new LabelControl() { Text = $"Encontrados SAT: {encontrados}" };
+            LabelControl lblGuardataFound = new LabelControl() { Text = $"Encontrados Guardata: {empresa}" };
+            // Splits the SAT matches, e.g. encontrados 95 and empresa 80 shows 15.
+            LabelControl lblGuardataNotFound = new LabelControl() { Text = $"No encontrados Guardata: {encontrados - empresa}" };
+
+            var resultadosGroup = layoutControl.AddGroup("RESULTADOS");
             // TextVisible false hides the layout caption, so each label's own text is the only
             // text shown.
-            guardataGroup.AddItem(string.Empty, lblGuardataTotal).TextVisible = false;
+            resultadosGroup.AddItem(string.Empty, lblSatTotal).TextVisible = false;
+            resultadosGroup.AddItem(string.Empty, lblSatFound).TextVisible = false;
+            resultadosGroup.AddItem(string.Empty, lblSatNotFound).TextVisible = false;
+
+            var guardataGroup = layoutControl.AddGroup("GUARDATA");
+            guardataGroup.AddItem(string.Empty, lblGuardataSatFound).TextVisible = false;
             guardataGroup.AddItem(string.Empty, lblGuardataFound).TextVisible = false;
             guardataGroup.AddItem(string.Empty, lblGuardataNotFound).TextVisible = false;
-
-            var satGroup = layoutControl.AddGroup("GUARDATA");
-            satGroup.AddItem(string.Empty, lblSatFound).TextVisible = false;
-            satGroup.AddItem(string.Empty, lblSatFoundGuardata).TextVisible = false;
-            satGroup.AddItem(string.Empty, lblSatNotFoundGuardata).TextVisible = false;
 
             Controls.Add(layoutControl);
 
