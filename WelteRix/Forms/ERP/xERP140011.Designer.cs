@@ -32,7 +32,7 @@ namespace WelteRix.Forms.ERP
             this.Plantilla2RepositoryItemCheckEdit = new RepositoryItemCheckEdit();
             this.Plantilla3RepositoryItemCheckEdit = new RepositoryItemCheckEdit();
             this.Plantilla4RepositoryItemCheckEdit = new RepositoryItemCheckEdit();
-            this.Plnatilla5RepositoryItemCheckEdit = new RepositoryItemCheckEdit();
+            this.Plantilla5RepositoryItemCheckEdit = new RepositoryItemCheckEdit();
             this.Plantilla6RepositoryItemCheckEdit = new RepositoryItemCheckEdit();
             this.repositoryItemCheckEdit8 = new RepositoryItemCheckEdit();
             this.NumeroColumn = new GridColumn() { Caption = "No.", FieldName = "No", Name = "NumeroColumn" };
@@ -68,7 +68,7 @@ namespace WelteRix.Forms.ERP
             this.Plantilla2 = new GridColumn() { Caption = "Plantilla 2", FieldName = "Plantilla2", Name = "Plantilla2", ColumnEdit = this.Plantilla2RepositoryItemCheckEdit };
             this.Plantilla3 = new GridColumn() { Caption = "Plantilla 3", FieldName = "Plantilla3", Name = "Plantilla3", ColumnEdit = this.Plantilla3RepositoryItemCheckEdit };
             this.Plantilla4 = new GridColumn() { Caption = "Plantilla 4", FieldName = "Plantilla4", Name = "Plantilla4", ColumnEdit = this.Plantilla4RepositoryItemCheckEdit };
-            this.Plantilla5 = new GridColumn() { Caption = "Plantilla 5", FieldName = "Plantilla5", Name = "Plantilla5", ColumnEdit = this.Plnatilla5RepositoryItemCheckEdit };
+            this.Plantilla5 = new GridColumn() { Caption = "Plantilla 5", FieldName = "Plantilla5", Name = "Plantilla5", ColumnEdit = this.Plantilla5RepositoryItemCheckEdit };
             this.Plantilla6 = new GridColumn() { Caption = "Plantilla 6", FieldName = "Plantilla6", Name = "Plantilla6", ColumnEdit = this.Plantilla6RepositoryItemCheckEdit };
             this.CorreoEnviado = new GridColumn() { Caption = "Correo Enviado", FieldName = "CorreoEnviado", Name = "CorreoEnviado", ColumnEdit = this.repositoryItemCheckEdit8 };
             this.msgColumn = new GridColumn() { Caption = "Mensaje Correo", FieldName = "msg", Name = "msgColumn" };

@@ -71,7 +71,7 @@ namespace WelteRix.Forms.ERP
         private DevExpress.XtraEditors.Repository.RepositoryItemCheckEdit Plantilla1RepositoryItemCheckEdit;
         private DevExpress.XtraEditors.Repository.RepositoryItemCheckEdit Plantilla3RepositoryItemCheckEdit;
         private DevExpress.XtraEditors.Repository.RepositoryItemCheckEdit Plantilla4RepositoryItemCheckEdit;
-        private DevExpress.XtraEditors.Repository.RepositoryItemCheckEdit Plnatilla5RepositoryItemCheckEdit;
+        private DevExpress.XtraEditors.Repository.RepositoryItemCheckEdit Plantilla5RepositoryItemCheckEdit;
         private DevExpress.XtraEditors.Repository.RepositoryItemCheckEdit Plantilla6RepositoryItemCheckEdit;
         private DevExpress.XtraGrid.Columns.GridColumn AErroresgridColumn;
         private DevExpress.XtraGrid.Columns.GridColumn AMensajesgridColumn;
@@ -185,7 +185,7 @@ namespace WelteRix.Forms.ERP
         private DevExpress.XtraGrid.Columns.GridColumn ATipoCambioDRSATgridColumn;
         private DevExpress.XtraGrid.Columns.GridColumn ATipoCambioPagoSATgridColumn;
         private DevExpress.XtraGrid.Columns.GridColumn AMontoPagoSATgridColumn;
-        private DevExpress.XtraGrid.Columns.GridColumn ATipoCAmbioDRgridColumn;
+        private DevExpress.XtraGrid.Columns.GridColumn ATipoCambioDRgridColumn;
         private DevExpress.XtraGrid.Columns.GridColumn EstatusPagoSATgridColumn;
         private DevExpress.XtraGrid.Columns.GridColumn PagoSustituidogridColumn;
         private DevExpress.XtraEditors.Repository.RepositoryItemCheckEdit PagoSustituidorepositoryItemCheckEdit;
@@ -209,7 +209,7 @@ namespace WelteRix.Forms.ERP
         private DevExpress.XtraGrid.Columns.GridColumn FacturaConciliadoManualgridColumn;
         private DevExpress.XtraGrid.Columns.GridColumn PagoConciliadoManualgridColumn;
         private DevExpress.XtraBars.BarButtonItem RecordBarButtonItem;
-        private DevExpress.XtraGrid.Columns.GridColumn TipoErrroPagoGridColumn;
+        private DevExpress.XtraGrid.Columns.GridColumn TipoErrorPagoGridColumn;
 
         #endregion Controles
 
@@ -583,21 +583,21 @@ namespace WelteRix.Forms.ERP
 
 
         //Cambia el Color a la celda dependiendo el estatus.
-        private void ValidarStatusColores(RowCellStyleEventArgs e, Color ColorSatus)
+        private void ValidarStatusColores(RowCellStyleEventArgs e, Color ColorStatus)
         {
             // Back and fore colours are set to the same value so that the cell text is hidden and
             // only the status colour shows.
-            e.Appearance.BackColor = ColorSatus;
-            e.Appearance.ForeColor = ColorSatus;
+            e.Appearance.BackColor = ColorStatus;
+            e.Appearance.ForeColor = ColorStatus;
         }
 
         //Cambia el Color a la celda para validar los errores.
-        private void MarcarErrores(RowCellStyleEventArgs e, Color ColorSatus)
+        private void MarcarErrores(RowCellStyleEventArgs e, Color ColorStatus)
         {
             // The text is kept black here so the error value stays readable on the coloured
             // background.
-            e.Appearance.BackColor = ColorSatus;
-            e.Appearance.ForeColor = ColorSatus;
+            e.Appearance.BackColor = ColorStatus;
+            e.Appearance.ForeColor = ColorStatus;
             e.Appearance.ForeColor = Color.Black;
         }
 
