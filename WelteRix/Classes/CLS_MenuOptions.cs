@@ -240,7 +240,7 @@ namespace WelteRix.Classes
                 // Starts as Yes so that silent mode runs without asking.
                 DialogResult result = DialogResult.Yes;
                 if (m_ParameterList != null && m_ParameterList.Count > 0)
-                    messages = m_ParameterList[0].ToString() == "1" ? true : false;
+                    messages = m_ParameterList[0] == "1";
 
                 if (messages)
                     result = MessageBox.Show("¿Confirma que desea ejecutar el proceso de verificación de tabla?", "Pregunta", MessageBoxButtons.YesNo, MessageBoxIcon.Question);
@@ -332,7 +332,7 @@ namespace WelteRix.Classes
             Ereport.Tipo = m_ParameterList[0];
 
             if (m_ParameterList.Count > 1)
-                Ereport.AutoConciliacion = m_ParameterList.FindAll(x => x.Contains("AUTO")).Count > 0 ? true : false;
+                Ereport.AutoConciliacion = m_ParameterList.FindAll(x => x.Contains("AUTO")).Count > 0;
 
             performForm(Ereport);
         }
@@ -341,9 +341,9 @@ namespace WelteRix.Classes
         {
             if (m_ParameterList != null && m_ParameterList.Count > 0)
             {
-                xERP130010 Edd = new xERP130010();
-                Edd.Tipo = m_ParameterList[0];
-                performForm(Edd);
+                xERP130010 Complementos = new xERP130010();
+                Complementos.Tipo = m_ParameterList[0];
+                performForm(Complementos);
             }
             else
             {
