@@ -119,8 +119,8 @@ namespace WelteRix.Classes
                             if (Tfile.Trim() != string.Empty)
                                 subDir = Path.Combine(Tfile, string.Format("TXT_{0}{1}{2}",
                                     DateTime.Today.Year.ToString(),
-                                    DateTime.Today.Month.ToString().PadLeft(2, Convert.ToChar("0")),
-                                    DateTime.Today.Day.ToString().PadLeft(2, Convert.ToChar("0"))));
+                                    DateTime.Today.Month.ToString().PadLeft(2, '0'),
+                                    DateTime.Today.Day.ToString().PadLeft(2, '0')));
 
                             if (!Directory.Exists(subDir))
                                 Directory.CreateDirectory(subDir);
@@ -1301,11 +1301,11 @@ namespace WelteRix.Classes
             DataSet _ds_Conciliacion = objPagoConciliadoBAL.GetConciliacionPagos("", "", Tipo, "", "","NO");
 
             DataTable table = OrderTablesResumen(_ds_Conciliacion.Tables[0], "Resumen");
-            var _path = string.Format("{0}\\{1}.csv", objConfigERPInfo.ExitososPath.ToString(), "ResumenGlobal");
+            var _path = string.Format("{0}\\{1}.csv", objConfigERPInfo.ExitososPath, "ResumenGlobal");
             CSVResumenPagos(table, _path, "R");
 
             DataTable table2 = OrderTablesResumen(_ds_Conciliacion.Tables[1], "Detalle");
-            var _path2 = string.Format("{0}\\{1}.csv", objConfigERPInfo.ExitososPath.ToString(), "DetalladoGlobal");
+            var _path2 = string.Format("{0}\\{1}.csv", objConfigERPInfo.ExitososPath, "DetalladoGlobal");
             CSVResumenPagos(table2, _path2, "D");
         }
 
@@ -1422,7 +1422,6 @@ namespace WelteRix.Classes
         /// </summary>
         public DataTable OrderTablesResumen(DataTable tmp, string TipoReporte)
         {
-            DataTable dt = new DataTable();
             if (TipoReporte=="Resumen")
             {
                 tmp.Columns.Add("Selection").SetOrdinal(0);
@@ -1589,8 +1588,7 @@ namespace WelteRix.Classes
                     dr["Errores"] = dr["Mensajes"].ToString();
                 }
             }            
-            dt = tmp;
-            return dt;
+            return tmp;
         }
 
         /// <summary>
@@ -1719,8 +1717,7 @@ namespace WelteRix.Classes
             string _projectid = Config.ProjectCode;
             try
             {
-                DataTable dtCompany = new DataTable();
-                string _strConfigFile = string.Format("{0}", "EmpresasAuditaNETConfig.xml");
+                string _strConfigFile = "EmpresasAuditaNETConfig.xml";
                 if (!File.Exists(_strConfigFile))
                     return null;
 
@@ -1741,8 +1738,8 @@ namespace WelteRix.Classes
                             // Switching the project changes the global connection strings, which
                             // lets GetCompaniaInfo read that branch's company.
                             VerifySelectProject(drsuc["Proyecto"].ToString());
-                            CLS_CompaniaBAL objCompaniaBAL2 = new CLS_CompaniaBAL();
-                            CLS_CompaniaInfo objCompaniaInfo = objCompaniaBAL2.GetCompaniaInfo();
+                            CLS_CompaniaBAL objCompaniaBAL = new CLS_CompaniaBAL();
+                            CLS_CompaniaInfo objCompaniaInfo = objCompaniaBAL.GetCompaniaInfo();
 
                             // Branches whose company is not found keep a DBNull RFC, so they never
                             // match in the Select filter.
