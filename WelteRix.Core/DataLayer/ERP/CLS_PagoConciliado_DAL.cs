@@ -194,11 +194,11 @@ namespace LORVAVEX.MINETRA.Satelites.WelteRix.Core.DataLayer.ERP
                     CallBack.FireEvent(new CLS_BackgroundResponseInfo { StepCustom = "PROGRAMMESSAGE", MssgGral = "Procesando Pagos Conciliados..." });
                     // Validation adds working columns to the same table, hence the ref. It returns
                     // a two-table DataSet (Encabezado/Detalles) for SaveResults.
-                    var result_try = ValidarResultados(ref result, Parameters["@TIPO"].ToString());
+                    var resultados = ValidarResultados(ref result, Parameters["@TIPO"].ToString());
 
                     CallBack.FireEvent(new CLS_BackgroundResponseInfo { StepCustom = "SHOWSPLASH", MssgGral = "Por favor espere...", MssgDet = "Guardando conciliación" });
                     CallBack.FireEvent(new CLS_BackgroundResponseInfo { StepCustom = "PROGRAMMESSAGE", MssgGral = "Guardando Pagos Conciliados" });
-                    SaveResults(result_try);
+                    SaveResults(resultados);
                 }
             }
             catch (Exception ex) { throw new Exception(string.Format("{0}{1}", "Conciliar: ", ex.Message)); }
@@ -216,14 +216,14 @@ namespace LORVAVEX.MINETRA.Satelites.WelteRix.Core.DataLayer.ERP
             {
                 int[][] Rangos = CargarRangos();
                 decimal dif_cant = 0.0m;
-                DateTime fechas = DateTime.MinValue;
+                DateTime fechaEntradaVigor = DateTime.MinValue;
                 // When no configuration row is loaded, the amount tolerance stays 0 and the
                 // effective date stays MinValue. MinValue makes every missing payment complement
                 // mandatory further down.
                 if (Config != null)
                 {
                     dif_cant = Config.DiferenciaCantidades;
-                    fechas = Config.FechaEntradaVigor;
+                    fechaEntradaVigor = Config.FechaEntradaVigor;
                 }
 
                 datos.Columns.Add("NUM_DOC", typeof(int));
@@ -260,11 +260,11 @@ namespace LORVAVEX.MINETRA.Satelites.WelteRix.Core.DataLayer.ERP
                         // Unparseable dates are replaced with 2000-01-01, so later
                         // Convert.ToDateTime calls on these columns do not throw. This only
                         // happens in the SAT-matched branch.
-                        if (!DateTime.TryParse(row["FechaFacturacion"].ToString(), out var aux1))
+                        if (!DateTime.TryParse(row["FechaFacturacion"].ToString(), out _))
                             row["FechaFacturacion"] = Convert.ToDateTime("2000-01-01");
-                        if (!DateTime.TryParse(row["FechaPago"].ToString(), out var aux2))
+                        if (!DateTime.TryParse(row["FechaPago"].ToString(), out _))
                             row["FechaPago"] = Convert.ToDateTime("2000-01-01");
-                        if (!DateTime.TryParse(row["FechaRegistro"].ToString(), out var aux3))
+                        if (!DateTime.TryParse(row["FechaRegistro"].ToString(), out _))
                             row["FechaRegistro"] = Convert.ToDateTime("2000-01-01");
 
                         if (row["ImportePagado"] != DBNull.Value && row["ImportePagadoSAT"] != DBNull.Value)
@@ -345,17 +345,13 @@ namespace LORVAVEX.MINETRA.Satelites.WelteRix.Core.DataLayer.ERP
                                     var monto_sat = Convert.ToDecimal((row["ImportePagadoSAT"].ToString().Trim()));
                                     var tipocambio_erp = Convert.ToDecimal(row["TipoCambioDR"].ToString().Trim());
                                     var tipocambio_sat = string.IsNullOrEmpty(row["TipoCambioDRSAT"].ToString()) ? 1 : Convert.ToDecimal((row["TipoCambioDRSAT"].ToString().Trim()));
-                                    decimal monto_import_1, monto_import_2;
-                                    monto_import_1 = monto_import_2 = 0;
                                     var fecha_aux_consulta = Convert.ToDateTime(row["FechaPago"].ToString());
-                                    monto_import_1 = monto_erp;
-                                    monto_import_2 = monto_sat;
-                                    row["DiferenciaPago"] = Math.Abs(monto_import_1 - monto_import_2);
+                                    row["DiferenciaPago"] = Math.Abs(monto_erp - monto_sat);
                                     // Paid amounts are compared without exchange-rate conversion.
                                     // A difference up to dif_cant is accepted; for example, with a
                                     // tolerance of 0.50, 100.00 vs 100.40 passes and also clears
                                     // the currency error.
-                                    if (monto_import_1 != monto_import_2 && Math.Abs(monto_import_1 - monto_import_2) > dif_cant)
+                                    if (monto_erp != monto_sat && Math.Abs(monto_erp - monto_sat) > dif_cant)
                                     {
                                         mensajeerror += "Importes Pagado no coinciden| ";
                                         row["TipoError"] += string.Format("{0},ImportePagadoSAT", "ImportePagado");
@@ -502,13 +498,13 @@ namespace LORVAVEX.MINETRA.Satelites.WelteRix.Core.DataLayer.ERP
                     {
                         // Without a SAT match, FechaFacturacion is normalised here the same way, so
                         // an unparseable value becomes 2000-01-01 instead of aborting the run.
-                        if (!DateTime.TryParse(row["FechaFacturacion"].ToString(), out var aux4))
+                        if (!DateTime.TryParse(row["FechaFacturacion"].ToString(), out _))
                             row["FechaFacturacion"] = Convert.ToDateTime("2000-01-01");
                         var fecha_factura = Convert.ToDateTime(row["FechaFacturacion"].ToString());
                         // Only invoices on or after the configured effective date require a
                         // payment complement; older ones get the 999 marker, which sets no
                         // template and no notification.
-                        if (fechas == DateTime.MinValue || fecha_factura >= fechas)
+                        if (fechaEntradaVigor == DateTime.MinValue || fecha_factura >= fechaEntradaVigor)
                         {
                             mensaje = "No se encontro Complemento de Pago";
                             mensajeerror = mensaje;
@@ -901,8 +897,8 @@ namespace LORVAVEX.MINETRA.Satelites.WelteRix.Core.DataLayer.ERP
                              FechaPago = Convert.ToDateTime(gro.First().Field<DateTime>("FechaPago").ToString()),
                              FechaTimbradoSAT = gro.First()["FechaTimbradoSAT"].ToString(),
                              FechaFacturacionSAT = gro.First()["FechaFacturacionSAT"].ToString(),
-                             TipoCambio = Convert.ToDouble(gro.First().Field<double>("TipoCambio")),
-                             MontoPago = Convert.ToDouble(gro.First().Field<double>("MontoPago")),
+                             TipoCambio = gro.First().Field<double>("TipoCambio"),
+                             MontoPago = gro.First().Field<double>("MontoPago"),
                              ExisteEmpresa = Convert.ToBoolean(gro.First()["ExisteEmpresa"]),
                              UUIDPagoSAT = gro.First()["UUIDPagoSAT"].ToString(),
                              FechaPagoSAT = gro.First()["FechaPagoSAT"].ToString(),
