@@ -401,7 +401,6 @@ namespace WelteRix.Forms.ERP
                 CLS_EmailTemplate Mail = new CLS_EmailTemplate();
                 CLS_ClientConfiguration objConfigConsigna = new CLS_ClientConfiguration();
                 CLS_EstuderConfigurationInfo clientconfig = objConfigConsigna.GetConfig();
-                CLS_EstuderConfigurationInfo configI = new CLS_EstuderConfigurationInfo();
 
                 CLS_CompaniaBAL compaBAL = new CLS_CompaniaBAL();
 
@@ -468,13 +467,11 @@ namespace WelteRix.Forms.ERP
 
                     Template.Body = template;
 
-                    configI = clientconfig;
-
                     // The SMTP login is also used as the sender address, and the subject is passed
                     // a second time in the position after the recipients.
-                    CLS_Email.SendEmailMessage(configI.SmtpServer, configI.SmtpPort, configI.SmtpLogin, configI.SmtpPass,
-                         configI.SmtpLogin, Template.Subject, lstCorreoReceptor, Template.Subject, Template.Body,
-                         false, true, null, configI.SmtpSSL);
+                    CLS_Email.SendEmailMessage(clientconfig.SmtpServer, clientconfig.SmtpPort, clientconfig.SmtpLogin, clientconfig.SmtpPass,
+                         clientconfig.SmtpLogin, Template.Subject, lstCorreoReceptor, Template.Subject, Template.Body,
+                         false, true, null, clientconfig.SmtpSSL);
                     // The row is marked as sent only after SendEmailMessage returns without
                     // throwing.
                     InsertarCorreosErroresyExistosos(row, true, "Correo Enviado");
@@ -499,10 +496,6 @@ namespace WelteRix.Forms.ERP
             try
             {
                 StringBuilder sb = new StringBuilder();
-                // The header is emitted once per call, before the detail rows; a payment with no
-                // matching detail rows still produces a table with only the header row.
-                bool siguiente = true;
-
                 // Detail lines are read from whatever table is bound to ALLgridControl at send
                 // time, so the mail lists the invoices currently loaded on that grid for this
                 // payment, not a fresh query.
@@ -512,23 +505,21 @@ namespace WelteRix.Forms.ERP
                 // filter nor widens it to other rows.
                 DataRow[] detalle = dtDetalle.Select(String.Format("NoDocumentoPago='{0}'", complemento["NoDocumentoPago"].ToString().Replace("'", "''")));
 
-                if (siguiente)
-                {
-                    sb.AppendFormat("<CENTER><TABLE BORDER='0' WIDTH=1568><tr bgcolor='#6699FF'>{0}", Environment.NewLine);
-                    sb.AppendFormat("<TD WIDTH=148>Empresa</TD>{0}", Environment.NewLine);
-                    sb.AppendFormat("<TD WIDTH=115>Fecha Factura</TD>{0}", Environment.NewLine);
-                    sb.AppendFormat("<TD WIDTH=67>Moneda</TD>{0}", Environment.NewLine);
-                    sb.AppendFormat("<TD WIDTH=132>Importe Factura</TD>{0}", Environment.NewLine);
-                    sb.AppendFormat("<TD WIDTH=162>Documento Pago</TD>{0}", Environment.NewLine);
-                    sb.AppendFormat("<TD WIDTH=162>Serie Pago</TD>{0}", Environment.NewLine);
-                    sb.AppendFormat("<TD WIDTH=162>Folio Pago</TD>{0}", Environment.NewLine);
-                    sb.AppendFormat("<TD WIDTH=120>Fecha de Pago</TD>{0}", Environment.NewLine);
-                    sb.AppendFormat("<TD WIDTH=109>Importe Pagado</TD>{0}", Environment.NewLine);
-                    sb.AppendFormat("<TD WIDTH=457>UUIDPAGO</TD>{0}", Environment.NewLine);
-                    sb.AppendFormat("<TD WIDTH=457>UUIDFactura</TD>{0}", Environment.NewLine);
-                    sb.AppendFormat("</tr>{0}", Environment.NewLine);
-                    siguiente = false;
-                }
+                // The header is emitted once per call, before the detail rows; a payment with no
+                // matching detail rows still produces a table with only the header row.
+                sb.AppendFormat("<CENTER><TABLE BORDER='0' WIDTH=1568><tr bgcolor='#6699FF'>{0}", Environment.NewLine);
+                sb.AppendFormat("<TD WIDTH=148>Empresa</TD>{0}", Environment.NewLine);
+                sb.AppendFormat("<TD WIDTH=115>Fecha Factura</TD>{0}", Environment.NewLine);
+                sb.AppendFormat("<TD WIDTH=67>Moneda</TD>{0}", Environment.NewLine);
+                sb.AppendFormat("<TD WIDTH=132>Importe Factura</TD>{0}", Environment.NewLine);
+                sb.AppendFormat("<TD WIDTH=162>Documento Pago</TD>{0}", Environment.NewLine);
+                sb.AppendFormat("<TD WIDTH=162>Serie Pago</TD>{0}", Environment.NewLine);
+                sb.AppendFormat("<TD WIDTH=162>Folio Pago</TD>{0}", Environment.NewLine);
+                sb.AppendFormat("<TD WIDTH=120>Fecha de Pago</TD>{0}", Environment.NewLine);
+                sb.AppendFormat("<TD WIDTH=109>Importe Pagado</TD>{0}", Environment.NewLine);
+                sb.AppendFormat("<TD WIDTH=457>UUIDPAGO</TD>{0}", Environment.NewLine);
+                sb.AppendFormat("<TD WIDTH=457>UUIDFactura</TD>{0}", Environment.NewLine);
+                sb.AppendFormat("</tr>{0}", Environment.NewLine);
 
                 foreach (var row in detalle)
                 {
@@ -597,7 +588,6 @@ namespace WelteRix.Forms.ERP
             // The text is kept black here so the error value stays readable on the coloured
             // background.
             e.Appearance.BackColor = ColorStatus;
-            e.Appearance.ForeColor = ColorStatus;
             e.Appearance.ForeColor = Color.Black;
         }
 
