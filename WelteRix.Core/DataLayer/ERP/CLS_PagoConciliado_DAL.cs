@@ -35,7 +35,7 @@ namespace LORVAVEX.MINETRA.Satelites.WelteRix.Core.DataLayer.ERP
         }
 
         #endregion
-        #region "Metodos PúblicoS"
+        #region "Métodos Públicos"
 
         /// <summary>
         /// Realiza la conciliación entre montos del ERP vs SAT
