@@ -103,21 +103,21 @@ namespace WelteRix.Classes
                 foreach (KeyValuePair<string,string> item in FilesToMove)
                 {
                     string Sfile = item.Key;
-                    string Tfile = item.Value;
+                    string Tfolder = item.Value;
                     string subDir = "";
                     string targetFile = "";
 
                     if (!string.IsNullOrEmpty(Sfile))
                     {
-                        if (!string.IsNullOrEmpty(Tfile))
+                        if (!string.IsNullOrEmpty(Tfolder))
                         {
                             FileInfo file = new FileInfo(Sfile);
 
                             // The subfolder name is TXT_ followed by a four-digit year, a
                             // two-digit month and a two-digit day. Files moved on the same day
                             // share one folder.
-                            if (Tfile.Trim() != string.Empty)
-                                subDir = Path.Combine(Tfile, string.Format("TXT_{0}{1}{2}",
+                            if (Tfolder.Trim() != string.Empty)
+                                subDir = Path.Combine(Tfolder, string.Format("TXT_{0}{1}{2}",
                                     DateTime.Today.Year.ToString(),
                                     DateTime.Today.Month.ToString().PadLeft(2, '0'),
                                     DateTime.Today.Day.ToString().PadLeft(2, '0')));
@@ -1274,8 +1274,8 @@ namespace WelteRix.Classes
                             });
                             // DBNull values become empty strings, so empty fields keep their place
                             // between pipes.
-                            string lineReader = String.Join("|", dr.ItemArray);
-                            sw.WriteLine(lineReader);
+                            string line = String.Join("|", dr.ItemArray);
+                            sw.WriteLine(line);
                             count_sv++;
                         }
                     }
