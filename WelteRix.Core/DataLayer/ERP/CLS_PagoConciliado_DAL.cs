@@ -894,7 +894,7 @@ namespace LORVAVEX.MINETRA.Satelites.WelteRix.Core.DataLayer.ERP
                              RazonSocial = gro.First().Field<string>("RazonSocial"),
                              FormaPago = gro.First().Field<string>("FormaPago"),
                              Moneda = gro.First().Field<string>("Moneda"),
-                             FechaPago = Convert.ToDateTime(gro.First().Field<DateTime>("FechaPago").ToString()),
+                             FechaPago = gro.First().Field<DateTime>("FechaPago"),
                              FechaTimbradoSAT = gro.First()["FechaTimbradoSAT"].ToString(),
                              FechaFacturacionSAT = gro.First()["FechaFacturacionSAT"].ToString(),
                              TipoCambio = gro.First().Field<double>("TipoCambio"),
