@@ -15,7 +15,7 @@ using PagoConciliadoDAL = LORVAVEX.MINETRA.Satelites.WelteRix.Core.DataLayer.ERP
 
 namespace WelteRix.Tests
 {
-    /// <summary>Issue 4: the payment layouts (CLS_PagosERP) and the reconciliation engine, joined as the ANFE screen joins them.</summary>
+    /// <summary>The payment layouts (CLS_PagosERP) and the reconciliation engine, joined as the ANFE screen joins them.</summary>
     public class EngineTests : IDisposable
     {
         static readonly string Hoy = "TXT_" + DateTime.Today.ToString("yyyyMMdd");
